@@ -71,6 +71,7 @@ public class BlockManager : MonoBehaviour {
                 Destroy(module.gameObject);
             }
         }
+        modules.Clear();
         if (tower != null) {
             Destroy(tower.gameObject);
         }
