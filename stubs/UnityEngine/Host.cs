@@ -38,6 +38,9 @@ namespace UnityEngine {
         internal static bool InScene(GameObject g) =>
             !g.destroyed && (g.transform.parent is null ? !g.prefab : InScene(g.transform.parent.gameObject));
 
+        /// What Find and FindObjectsOfType see: active scene objects.
+        internal static IEnumerable<GameObject> Active() => objects.Where(g => g.activeInHierarchy && InScene(g));
+
         /// Runs as many frames as the given unscaled seconds take.
         public static void Run(float seconds) {
             for (int i = (int)Math.Round(seconds / FrameSeconds); i > 0; i--) {
@@ -52,13 +55,13 @@ namespace UnityEngine {
 
             List<MonoBehaviour> behaviours = objects.Where(InScene).SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
             foreach (MonoBehaviour b in behaviours.Where(b => !b.started)) {
-                if (b.gameObject.activeInHierarchy && !b.destroyed) {
+                if (b.gameObject.activeInHierarchy) {
                     b.started = true;
                     Call(b, "Start");
                 }
             }
             foreach (MonoBehaviour b in behaviours) {
-                if (b.started && b.gameObject.activeInHierarchy && !b.destroyed) {
+                if (b.started && b.gameObject.activeInHierarchy) {
                     Call(b, "Update");
                 }
             }

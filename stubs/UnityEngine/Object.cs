@@ -61,7 +61,7 @@ namespace UnityEngine {
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>() where T : Object =>
-            Host.objects.Where(g => g.activeInHierarchy && Host.InScene(g)).SelectMany(g => g.components).OfType<T>().ToArray();
+            Host.Active().SelectMany(g => g.components).OfType<T>().ToArray();
     }
 
     public class GameObject : Object {
@@ -96,7 +96,7 @@ namespace UnityEngine {
         }
 
         public static GameObject Find(string name) =>
-            Host.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy && Host.InScene(g));
+            Host.Active().FirstOrDefault(g => g.name == name);
 
         public void SendMessage(string methodName) {
             foreach (MonoBehaviour behaviour in components.OfType<MonoBehaviour>().ToList()) {
