@@ -120,7 +120,7 @@ public static class Scenes {
         AttackTower gun = prefab.GetComponent<AttackTower>();
         gun.health = gun.maxHealth = health;
         gun.strength = strength;
-        gun.rotateAnglePerSecond = 0.5f;
+        gun.rotateAnglePerSecond = 25f;
         if (barrels > 0) {
             gun.gunFire = Child(prefab, "GunFire", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         }

@@ -24,14 +24,14 @@ public class AttackTower : Tower {
             timeNoise = Random.Range(0.9f, 1.1f);
         }
 
-        // The per-frame turn swings between -rotateAnglePerSecond and +rotateAnglePerSecond. It
-        // uses unscaledTime, so the sway keeps going under the slowed time scale.
+        // The turn per second swings between -rotateAnglePerSecond and +rotateAnglePerSecond. It
+        // uses unscaled time, so the sway keeps going under the slowed time scale.
         transform.Rotate(
             Vector3.up, 
             Mathf.Lerp(
                 -rotateAnglePerSecond, 
                 rotateAnglePerSecond, 
-                Mathf.PingPong((timeOffset + Time.unscaledTime) * timeNoise / 2.0f, 1.0f)));
+                Mathf.PingPong((timeOffset + Time.unscaledTime) * timeNoise / 2.0f, 1.0f)) * Time.unscaledDeltaTime);
 
         // The cooldown restarts even when no target is found, so enemy scans also run only once
         // per attackSpeed.

@@ -52,8 +52,8 @@ public class Enemy : MonoBehaviour {
     }
 
     public void DoHit(int strength) {
-        // Hits after the game has ended are ignored.
-        if (manager.gameState != GameManager.GameState.InGame) {
+        // Hits after the game has ended, or on an enemy already killed this frame, are ignored.
+        if (manager.gameState != GameManager.GameState.InGame || health <= 0) {
             return;
         }
 
