@@ -51,7 +51,7 @@ namespace UnityEngine {
         public static void Frame() {
             Time.deltaTime = FrameSeconds * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += Time.unscaledDeltaTime = FrameSeconds;
+            Time.unscaledTime += FrameSeconds;
 
             List<MonoBehaviour> behaviours = objects.Where(InScene).SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
             foreach (MonoBehaviour b in behaviours.Where(b => !b.started)) {
@@ -154,7 +154,7 @@ namespace UnityEngine {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
+        public static float unscaledDeltaTime => Host.FrameSeconds;
         public static float timeScale = 1;
     }
 
