@@ -280,7 +280,7 @@ public class GameManager : MonoBehaviour {
                 case BuildUI.TowerType.Gun1:
                     // Guns stack upward: the first sits at 0.5, and each existing module adds 0.3.
                     // The third gun therefore sits at 1.1.
-                    yOffset = (float)(selectedBlock.GetModules().Count * 0.3f) + 0.5f; 
+                    yOffset = selectedBlock.GetModules().Count * 0.3f + 0.5f; 
                     tower = BuildTower(tower_gun_1, selectedBlock.transform, 0.0f, yOffset);
                     // Towers on the right side (x > 0) are turned 180° to face outward.
                     tower.transform.Rotate(Vector3.up, selectedBlock.transform.position.x > 0 ? 180 : 0);
@@ -288,7 +288,7 @@ public class GameManager : MonoBehaviour {
                     break;
 
                 case BuildUI.TowerType.Gun2:
-                    yOffset = (float)(selectedBlock.GetModules().Count * 0.3f) + 0.5f;
+                    yOffset = selectedBlock.GetModules().Count * 0.3f + 0.5f;
                     tower = BuildTower(tower_gun_2, selectedBlock.transform, 0.0f, yOffset);
                     tower.transform.Rotate(Vector3.up, selectedBlock.transform.position.x > 0 ? 180 : 0);
                     isModule = true;
