@@ -1,7 +1,7 @@
-// The rules that the jobs rest on, with the example's numbers.
+// The rules that play rests on, with the example's numbers.
 using UnityEngine;
 using Xunit;
-using static JobTests;
+using static PlayTests;
 
 public class RuleTests {
     public RuleTests() {

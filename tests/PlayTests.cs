@@ -1,4 +1,4 @@
-// One short test for each job of the game, played through the example's scenes and commands.
+// One short test for each thing the game does, played through the example's scenes and commands.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -9,8 +9,8 @@ using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests {
-    public JobTests() {
+public class PlayTests {
+    public PlayTests() {
         Program.Start();
     }
 
